@@ -1,0 +1,11 @@
+namespace Enums
+{
+    public enum CapsuleTypes
+    {
+        NORMAL,
+        SILVER,
+        GOLD,
+        RED,
+        BLACK,
+    }
+}

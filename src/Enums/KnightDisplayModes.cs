@@ -1,0 +1,11 @@
+namespace Enums
+{
+    public enum KnightDisplayModes
+    {
+        DISPENSER,
+        STORAGE,
+        CAPSULE,
+        MUSEUM,
+        RITUAL,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Enums
+{
+    public enum PopUpTypeEnum
+    {
+        ERROR,
+        CHOICE,
+        FILTER,
+        BOX_LIST,
+        NONE,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Enums
+{
+    public enum SceneListEnum
+    {
+        COUCH,
+        DISPENSER,
+        MUSEUM,
+        RITUAL,
+        NONE,
+    }
+}

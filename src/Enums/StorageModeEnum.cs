@@ -1,0 +1,8 @@
+namespace Enums
+{
+    public enum StorageModeEnum
+    {
+        BASIC,
+        MUSEUM,
+    }
+}
