@@ -338,8 +338,8 @@ public class CapsuleLaunch : TextureRect
                     }
                     else if (!CapsuleDrawData.IsBonusColor(currentColor) && verticalComboDetections[j] != currentColor)
                     {
-                        // A run ends on a colour change and counts only if it is at least 5 long;
-                        // a run still open at the last row is never recorded.
+                        // A run ends on a colour change, or at the last row below, and counts
+                        // only if it is at least 5 long.
                         if (i - verticalIndexes[j] >= 5)
                         {
                             combos.Add(new Combo(new Coord(j, verticalIndexes[j]), new Coord(j, i - 1), ComboEnum.VERTICAL, verticalComboDetections[j], i - verticalIndexes[j]));
@@ -393,6 +393,14 @@ public class CapsuleLaunch : TextureRect
             if (isRightDiagCombo)
             {
                 combos.Add(new Combo(new Coord(capsuleArray.GetLength(0) - 1, i), new Coord(0, capsuleArray.GetLength(0) - 1 + i), ComboEnum.RIGHT_DIAGONAL, rightDiagCombo, capsuleArray.GetLength(0)));
+            }
+        }
+
+        for (int j = 0; j < capsuleArray.GetLength(0); j++)
+        {
+            if (capsuleArray.GetLength(1) - verticalIndexes[j] >= 5)
+            {
+                combos.Add(new Combo(new Coord(j, verticalIndexes[j]), new Coord(j, capsuleArray.GetLength(1) - 1), ComboEnum.VERTICAL, verticalComboDetections[j], capsuleArray.GetLength(1) - verticalIndexes[j]));
             }
         }
 

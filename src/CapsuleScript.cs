@@ -77,7 +77,7 @@ public class CapsuleScript : Node2D
 
         // Normal capsules tint only the top by color index; rare types tint both halves and add
         // particles.
-        if (newKnight.CapsuleType == Enums.CapsuleType.NORMAL)
+        if (newKnight.CapsuleType == Enums.CapsuleTypes.NORMAL)
         {
             capsuleTop.SelfModulate = Constants.ColorData.normalCapsuleColors[newKnight.CapsuleColorIndex];
         }

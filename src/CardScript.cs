@@ -307,7 +307,7 @@ public class CardScript : Control
 				rightHandIcon.Texture = GD.Load<Texture>(
 					"res://Sprites/UI/Card/Icon_Right_Hand.png");
 			}
-			if(newKnight.CapsuleType == Enums.CapsuleEnum.NONE)
+			if(newKnight.CapsuleType == Enums.CapsuleTypes.NORMAL)
 			{
 				capsuleIcon.Visible = false;
 			}

@@ -41,7 +41,7 @@ public class DispenserScript : Node2D
     #region Initialization
     public override void _Ready()
     {
-        RandomKnightFigurines.Utils.Randomizer.Initilize();
+        Utils.Randomizer.Initilize();
 
         animationPlayer = GetNode<AnimationPlayer>("AnimationPlayer");
         animationPlayer.PlaybackSpeed = 2.0f;
@@ -73,12 +73,12 @@ public class DispenserScript : Node2D
     public void UpdateData()
     {
         // Overrides the default speed of 2 set in _Ready, so UpdateData must run after _Ready.
-        animationPlayer.PlaybackSpeed = RandomKnightFigurines.Classes.Player.Instance.DispenserSpeed;
-        int dispenserMulti = RandomKnightFigurines.Classes.Player.Instance.DispenserMultiLevel;
+        animationPlayer.PlaybackSpeed = Classes.Player.Instance.DispenserSpeed;
+        int dispenserMulti = Classes.Player.Instance.DispenserMultiLevel;
 
         // The panel is shown when at least one of the two features is unlocked; each button and
         // its label are then toggled on its own.
-        if (dispenserMulti > 0 || RandomKnightFigurines.Classes.Player.Instance.CanAutoSell)
+        if (dispenserMulti > 0 || Classes.Player.Instance.CanAutoSell)
         {
             dispenserPanel.Visible = true;
             if (dispenserMulti > 0)
@@ -86,7 +86,7 @@ public class DispenserScript : Node2D
                 quantityLabel.Visible = true;
                 multipleBuyButton.Visible = true;
 
-                int currentMultiBuy = RandomKnightFigurines.Classes.Player.Instance.MultiBuyLevel;
+                int currentMultiBuy = Classes.Player.Instance.MultiBuyLevel;
                 UpdateMultiBuy(currentMultiBuy);
             }
             else
@@ -95,12 +95,12 @@ public class DispenserScript : Node2D
                 multipleBuyButton.Visible = false;
             }
 
-            if (RandomKnightFigurines.Classes.Player.Instance.CanAutoSell)
+            if (Classes.Player.Instance.CanAutoSell)
             {
                 autoSellLabel.Visible = true;
                 AutoSellButton.Visible = true;
 
-                double currentAutoSell = RandomKnightFigurines.Classes.Player.Instance.AutoSellLevel;
+                double currentAutoSell = Classes.Player.Instance.AutoSellLevel;
                 UpdateAutoSell(currentAutoSell);
             }
             else
@@ -133,7 +133,7 @@ public class DispenserScript : Node2D
     /// <summary>
     /// Dispense a capsule holding the given knight. Only works while no other capsule is being opened.
     /// </summary>
-    public bool InsertCoin(RandomKnightFigurines.Classes.Knight newKnight)
+    public bool InsertCoin(Classes.Knight newKnight)
     {
         if (!openingCapsule)
         {
@@ -151,9 +151,9 @@ public class DispenserScript : Node2D
             }
             capsuleParticles = null;
 
-            if (newKnight.CapsuleType == RandomKnightFigurines.Enums.Capsule.NORMAL)
+            if (newKnight.CapsuleType == Enums.CapsuleTypes.NORMAL)
             {
-                topCapsuleSprite.SelfModulate = RandomKnightFigurines.Constants.ColorData.normalCapsuleColors[newKnight.CapsuleColorIndex];
+                topCapsuleSprite.SelfModulate = Constants.ColorData.normalCapsuleColors[newKnight.CapsuleColorIndex];
                 botCapsuleSprite.SelfModulate = Colors.LightGray;
             }
             else
@@ -161,9 +161,9 @@ public class DispenserScript : Node2D
                 // Rare capsule types map to index CapsuleType - 1 in rareCapsuleColors and
                 // shinyEmiters, so NORMAL must stay the enum's zero value and both arrays need one
                 // entry per rare type, in enum order.
-                topCapsuleSprite.SelfModulate = RandomKnightFigurines.Constants.ColorData.rareCapsuleColors[(int)newKnight.CapsuleType - 1];
+                topCapsuleSprite.SelfModulate = Constants.ColorData.rareCapsuleColors[(int)newKnight.CapsuleType - 1];
                 botCapsuleSprite.SelfModulate = topCapsuleSprite.SelfModulate;
-                capsuleParticles = GD.Load<PackedScene>(RandomKnightFigurines.Constants.ResourcePaths.shinyEmiters[(int)newKnight.CapsuleType - 1]).Instance<Particles2D>();
+                capsuleParticles = GD.Load<PackedScene>(Constants.ResourcePaths.shinyEmiters[(int)newKnight.CapsuleType - 1]).Instance<Particles2D>();
                 capsuleParticles.Scale = new Vector2(0.2f, 0.2f);
                 capsuleNode.AddChild(capsuleParticles);
             }
@@ -173,7 +173,7 @@ public class DispenserScript : Node2D
             myKnightScript.Position = Vector2.Zero;
             // The current playback speed is passed on so the knight's own animation stays in step
             // with the dispenser's.
-            myKnightScript.LoadKnight(newKnight, RandomKnightFigurines.Enums.KnightDisplayModes.DISPENSER, animationPlayer.PlaybackSpeed);
+            myKnightScript.LoadKnight(newKnight, Enums.KnightDisplayModes.DISPENSER, animationPlayer.PlaybackSpeed);
             return true;
         }
 
@@ -187,7 +187,7 @@ public class DispenserScript : Node2D
     {
         // The parent node must provide a ShowMultiDraw method taking the multi-buy level, since
         // Call looks it up by name.
-        GetParent().Call("ShowMultiDraw", RandomKnightFigurines.Classes.Player.Instance.MultiBuyLevel);
+        GetParent().Call("ShowMultiDraw", Classes.Player.Instance.MultiBuyLevel);
     }
     #endregion Methods to Interact
 
@@ -206,7 +206,7 @@ public class DispenserScript : Node2D
         {
             luckIcon.Visible = true;
             luckLabel.SelfModulate = Colors.Green;
-            luckLabel.Text = RandomKnightFigurines.Utils.BigNumbers.GetText(value);
+            luckLabel.Text = Utils.BigNumbers.GetText(value);
         }
     }
 
@@ -245,7 +245,7 @@ public class DispenserScript : Node2D
     /// </summary>
     public void AutoSell()
     {
-        double newValue = RandomKnightFigurines.Classes.Player.Instance.GetNextAutoSell();
+        double newValue = Classes.Player.Instance.GetNextAutoSell();
         UpdateAutoSell(newValue);
     }
 
@@ -255,7 +255,7 @@ public class DispenserScript : Node2D
     /// </summary>
     public void MultipleBuy()
     {
-        int newValue = RandomKnightFigurines.Classes.Player.Instance.GetNextMultiBuy();
+        int newValue = Classes.Player.Instance.GetNextMultiBuy();
         UpdateMultiBuy(newValue);
     }
     #endregion

@@ -33,6 +33,7 @@ public class GameManager : Node
 
 	[Signal]
 	delegate void TouchDragSignal(Vector2 direction);
+	private Vector2 touchStart;
 	private Tween sceneTween;
 	private Node2D currentSceneNode;
 	private Node2D lastSceneNode;
@@ -273,6 +274,23 @@ public class GameManager : Node
 		if(currentActiveUI == Enums.UIWindowType.MULTIPLE_DRAW)
 		{
 			capsuleDrawUI.DrawCapsules();
+		}
+	}
+	/// <summary>
+	/// A left-button drag, from press to release, is sent as TouchDragSignal.
+	/// </summary>
+	public override void _Input(InputEvent inputEvent)
+	{
+		if(inputEvent is InputEventMouseButton && (inputEvent as InputEventMouseButton).ButtonIndex == (int)ButtonList.Left)
+		{
+			if(inputEvent.IsPressed())
+			{
+				touchStart = (inputEvent as InputEventMouseButton).Position;
+			}
+			else
+			{
+				EmitSignal("TouchDragSignal", (inputEvent as InputEventMouseButton).Position - touchStart);
+			}
 		}
 	}
 	public void SwipeDetected(Vector2 direction)

@@ -90,9 +90,9 @@ public class KnightScript : Node2D
             shinyParticles.QueueFree();
         }
 
-        if (knightData.CapsuleType != CapsuleBoosts.NONE)
+        if (knightData.CapsuleType != CapsuleTypes.NORMAL)
         {
-            // CapsuleBoosts value 1 maps to emitter 0, because NONE takes the first enum slot and
+            // CapsuleTypes value 1 maps to emitter 0, because NORMAL takes the first enum slot and
             // has no emitter.
             shinyParticles = GD.Load<PackedScene>(ResourcePaths.shinyEmiters[(int)knightData.CapsuleType - 1]).Instance<Particles2D>();
             AddChild(shinyParticles);

@@ -193,13 +193,13 @@ public class KnightStoragePanel : TextureRect
 			rarityLabel.AddColorOverride("font_color", this.SelfModulate);
 
 			luckLabel.Text = newKnight.LuckValueText;
-			if(newKnight.CapsuleType == Enums.CapsuleTypeEnum.NONE)
+			if(newKnight.CapsuleType == Enums.CapsuleTypes.NORMAL)
 				capsuleIcon.Visible = false;
 			else
 			{
 				capsuleIcon.Visible = true;
-				// CapsuleType NONE is handled above, so here the path list starts at the value
-				// after NONE: a value of 1 reads entry 0.
+				// CapsuleTypes NORMAL is handled above, so here the path list starts at the value
+				// after NORMAL: a value of 1 reads entry 0.
 				capsuleIcon.Texture = GD.Load<Texture>(Constants.ResourcePaths.capsuleIconPaths[((int)newKnight.CapsuleType) - 1]);
 			}
 

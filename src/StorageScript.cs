@@ -331,9 +331,9 @@ public class StorageScript : Control
     // allow filtering by rarity
     public void FilterByRarity()
     {
-        // The rarity filter cycles from COMMON up to the value just below MYTHIC and then wraps,
-        // so MYTHIC itself is never a filter step.
-        if (currentRarityFilter + 1 < RarityEnum.MYTHIC)
+        // The rarity filter cycles from COMMON up to the value just below MYTHICAL and then wraps,
+        // so MYTHICAL itself is never a filter step.
+        if (currentRarityFilter + 1 < RarityEnum.MYTHICAL)
         {
             currentRarityFilter += 1;
         }
@@ -348,8 +348,8 @@ public class StorageScript : Control
     // allow filtering by mark
     public void FilterByMark()
     {
-        // Cycles NONE up to CRYSTAL and back to 0; each value needs an icon in filterMarktextures.
-        if (currentMarkFilter < FilterMarkEnum.CRYSTAL)
+        // Cycles NONE up to MAX and back to 0; each value needs an icon in filterMarktextures.
+        if (currentMarkFilter < FilterMarkEnum.MAX)
         {
             currentMarkFilter += 1;
         }

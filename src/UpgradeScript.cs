@@ -45,11 +45,11 @@ public class UpgradeScript : Control
         // Panels are built on the first show only; SetUpgrade already refreshes them, so later
         // shows just refresh.
         firstLaunch = false;
-        for (int i = 0; i < (int)UpgradeType.MAX; i++)
+        for (int i = 0; i < (int)UpgradeType.NONE; i++)
         {
-            if(i == (int)UpgradeType.ROCKET)
+            if(i == (int)UpgradeType.STORAGE_SIZE)
             {
-                // one rocket upgrade per box slot
+                // one storage size upgrade per box slot
                 for (int j = 0; j < 100; j++)
                 {
                     CreateUpgradePanel((UpgradeType)i, j);

@@ -2,7 +2,7 @@ using Godot;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Classes.Enums;
+using Enums;
 
 namespace Classes
 {
@@ -659,7 +659,7 @@ namespace Classes
 		{
 			// All three conditions are needed: an auto-sell upgrade bought, luck strictly below
 			// the threshold, and a Basic capsule. Upgraded capsules are never auto-sold.
-			if (dispenser.AutoLevel > 0 && knightToSell.LuckValue < dispenser.AutoSellLevel && knightToSell.CapsuleType == LuckCapsule.CapsuleType.Basic)
+			if (dispenser.AutoLevel > 0 && knightToSell.LuckValue < dispenser.AutoSellLevel && knightToSell.CapsuleType == CapsuleTypes.NORMAL)
 			{
 				//The knight is in the valid range to be auto sell
 				return true;
@@ -677,7 +677,7 @@ namespace Classes
 			for (int i = 0; i < indexes.Count; i++)
 			{
 				Knight knightToSell = boxes[storageIndex].GetAt(indexes[i]);
-				if (knightToSell == null || knightToSell.Mark != KnightMarkType.NoMark)
+				if (knightToSell == null || knightToSell.Mark != FilterMarkEnum.NONE)
 				{
 					continue;
 				}
@@ -728,7 +728,7 @@ namespace Classes
 			for (int i = 0; i < indexes.Count; ++i)
 			{
 				Knight knightToSell = boxes[storageIndex].GetAt(indexes[i]);
-				if (knightToSell != null && knightToSell.Mark == KnightMarkType.NoMark)
+				if (knightToSell != null && knightToSell.Mark == FilterMarkEnum.NONE)
 				{
 					return true;
 				}
@@ -747,7 +747,7 @@ namespace Classes
 			for (int i = 0; i < indexes.Count; i++)
 			{
 				Knight checkedKnight = boxes[storageIndex].GetAt(indexes[i]);
-				if (checkedKnight == null || checkedKnight.Mark != KnightMarkType.NoMark)
+				if (checkedKnight == null || checkedKnight.Mark != FilterMarkEnum.NONE)
 				{
 					continue;
 				}
