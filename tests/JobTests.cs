@@ -262,6 +262,9 @@ namespace Tests
             Run("press MuseumButton", "wait 1", "press Museum/Pedestal/PiggyButton");
             Assert.Equal(UpgradeData.piggyBankSizes[0], Player.Instance.Money);
             Assert.True(Player.Instance.PiggyBankEmpty);
+            Run("press Museum/Pedestal/KnightButton0", "press CardCancelButton");
+            Assert.Null(Player.Instance.GetKnightInMuseum(0));
+            Assert.Equal(1, Player.Instance.CurrentBox.Count);
         }
 
         [Fact]
