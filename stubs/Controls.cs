@@ -26,7 +26,7 @@ namespace Godot
 
         public Vector2 RectSize
         {
-            get { return new Vector2(1080, 1920); }
+            get { return Viewport.ScreenSize; }
         }
 
         public void AddColorOverride(string name, Color color)

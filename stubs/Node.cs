@@ -314,9 +314,11 @@ namespace Godot
 
     public class Viewport : Node
     {
+        internal static readonly Vector2 ScreenSize = new Vector2(1080, 1920);
+
         public Vector2 Size
         {
-            get { return new Vector2(1080, 1920); }
+            get { return ScreenSize; }
         }
     }
 }

@@ -94,15 +94,16 @@ namespace Tests
                 save["storageLevel"] = 1;
                 save["storageNumber"] = 2;
                 save["boxes"][0]["knights"] = Knights(Craft(0), Craft(1), Craft(2));
+                save["boxes"].Last.AddAfterSelf(new JObject { ["name"] = "Box N.2", ["knights"] = Knights(Enumerable.Range(0, 28).Select(i => Craft(0)).ToArray()) });
             });
+            Player.TransfertKnights(new List<int> { 0, 1, 2 }, 1);
+            Assert.Equal(3, Player.CurrentBox.Count);
             Player.TransfertKnights(new List<int> { 0, 2 }, 1);
             Assert.Equal(1, Player.CurrentBox.Count);
             Assert.Equal(Craft(1).LuckValue, Player.CurrentBox.GetAt(0).LuckValue);
             Player.SwitchBox(false);
             Assert.Equal("Box N.2", Player.BoxName(Player.StorageIndex));
-            Assert.Equal(2, Player.CurrentBox.Count);
-            Player.TransfertKnights(new List<int> { 0 }, 2);
-            Assert.Equal(2, Player.CurrentBox.Count);
+            Assert.Equal(30, Player.CurrentBox.Count);
 
             Assert.Equal(UpgradeData.couchUpgradePrice[0], Player.BuyNextUpgrade(UpgradeType.COUCH));
             Assert.Equal(1, Player.GetCurrentUpgradeLevel(UpgradeType.COUCH));
