@@ -24,7 +24,7 @@ namespace Godot
         public const int NotificationAppPaused = 1015;
 
         internal static readonly List<Node> FreeQueue = new List<Node>();
-        private static readonly Dictionary<Type, bool> processOverrides = new Dictionary<Type, bool>();
+        private static readonly Dictionary<(Type, string), bool> overrides = new Dictionary<(Type, string), bool>();
 
         private readonly List<Node> children = new List<Node>();
         private Node parent;
@@ -173,7 +173,7 @@ namespace Godot
         /// </summary>
         public void PropagateNotification(int what)
         {
-            Guard(() => { _Notification(what); return null; });
+            Guard(() => _Notification(what));
             foreach (Node child in children.ToArray())
             {
                 child.PropagateNotification(what);
@@ -186,18 +186,21 @@ namespace Godot
         {
             get
             {
-                if (processing.HasValue)
-                {
-                    return processing.Value;
-                }
-                Type type = GetType();
-                if (!processOverrides.TryGetValue(type, out bool overrides))
-                {
-                    overrides = type.GetMethod("_Process").DeclaringType != typeof(Node);
-                    processOverrides[type] = overrides;
-                }
-                return overrides;
+                return processing ?? Overrides("_Process");
             }
+        }
+
+        /// <summary>
+        /// Whether the node's class overrides one of Node's virtual methods.
+        /// </summary>
+        internal bool Overrides(string method)
+        {
+            if (!overrides.TryGetValue((GetType(), method), out bool result))
+            {
+                result = GetType().GetMethod(method).DeclaringType != typeof(Node);
+                overrides[(GetType(), method)] = result;
+            }
+            return result;
         }
 
         internal virtual void CopyProperties(Node copy)
@@ -265,7 +268,7 @@ namespace Godot
             if (!ready)
             {
                 ready = true;
-                Guard(() => { _Ready(); return null; });
+                Guard(() => _Ready());
             }
         }
 
@@ -275,7 +278,7 @@ namespace Godot
             {
                 children[i].Exit();
             }
-            Guard(() => { _ExitTree(); return null; });
+            Guard(() => _ExitTree());
             tree = null;
         }
 
@@ -303,10 +306,7 @@ namespace Godot
             Freed = true;
             if (tree != null)
             {
-                node.tree = tree;
-                node.EnteredTree();
-                node.ready = true;
-                Guard(() => { node._Ready(); return null; });
+                node.Enter(tree);
             }
             return node;
         }

@@ -74,7 +74,9 @@ namespace Godot
                     object[] values = info.Name == method ? Bind(info.GetParameters(), args) : null;
                     if (values != null)
                     {
-                        return Guard(() => info.Invoke(this, values));
+                        object result = null;
+                        Guard(() => result = info.Invoke(this, values));
+                        return result;
                     }
                 }
             }
@@ -94,16 +96,15 @@ namespace Godot
         /// <summary>
         /// Like the engine, an exception thrown by a script is printed and the game goes on.
         /// </summary>
-        internal static object Guard(Func<object> action)
+        internal static void Guard(Action action)
         {
             try
             {
-                return action();
+                action();
             }
             catch (Exception e)
             {
                 Console.Error.WriteLine("ERROR: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e));
-                return null;
             }
         }
 

@@ -52,7 +52,7 @@ namespace Godot
             {
                 if (!node.Freed && node.GetTree() == this && node.Processing)
                 {
-                    Guard(() => { node._Process(delta); return null; });
+                    Guard(() => node._Process(delta));
                 }
             }
             FlushFrame();
@@ -69,9 +69,9 @@ namespace Godot
             for (int i = nodes.Count - 1; i >= 0; i--)
             {
                 Node node = nodes[i];
-                if (!node.Freed && node.GetType().GetMethod("_Input").DeclaringType != typeof(Node))
+                if (!node.Freed && node.Overrides("_Input"))
                 {
-                    Guard(() => { node._Input(@event); return null; });
+                    Guard(() => node._Input(@event));
                 }
             }
         }
