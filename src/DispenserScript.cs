@@ -83,7 +83,7 @@ public class DispenserScript : Node2D
             dispenserPanel.Visible = true;
             if (dispenserMulti > 0)
             {
-                quantityLabel.Visible = true;
+                multiBuyLabel.Visible = true;
                 multipleBuyButton.Visible = true;
 
                 int currentMultiBuy = Classes.Player.Instance.MultiBuyLevel;
@@ -91,7 +91,7 @@ public class DispenserScript : Node2D
             }
             else
             {
-                quantityLabel.Visible = false;
+                multiBuyLabel.Visible = false;
                 multipleBuyButton.Visible = false;
             }
 

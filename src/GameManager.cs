@@ -179,10 +179,10 @@ public class GameManager : Node
 	// Scene Management
 	public void ChangeScene(Enums.SceneListEnum newScene)
 	{
-		// Requests for the scene already shown are ignored. Requests are also ignored while
-		// cantTransition is set by StopTransition, for example while a capsule is being dispensed
-		// or a ritual is starting.
-		if(newScene != currentScene && !cantTransition)
+		// Requests for the scene already shown are ignored. Requests are also ignored while a
+		// slide runs, and while cantTransition is set by StopTransition, for example while a
+		// capsule is being dispensed or a ritual is starting.
+		if(newScene != currentScene && !cantTransition && !transitionning)
 		{
 			cardUIScript.HideCard();
 			lastSceneNode= currentSceneNode;
@@ -837,18 +837,19 @@ public class GameManager : Node
 		switch(currentScene)
 		{
 			case Enums.SceneListEnum.MUSEUM:
-				// An index of -1 sends the slot's knight back and leaves the slot empty, which is
-				// why the scene is given null.
+				// An index of -1 sends the slot's knight back to storage; with every box full it
+				// stays, so the scene is given what the slot holds now.
 				Classes.Player.Instance.PlaceKnightInMuseum(-1, activeKnightIndex, true);
-				museumScene.SetKnight(null, activeKnightIndex);
+				museumScene.SetKnight(Classes.Player.Instance.GetKnightInMuseum(activeKnightIndex), activeKnightIndex);
 				break;
 			case Enums.SceneListEnum.RITUAL:
 				Classes.Player.Instance.PlaceKnightInRitual(-1, activeKnightIndex);
-				ritualScript.SetKnight(null, activeKnightIndex, true);
+				ritualScript.SetKnight(Classes.Player.Instance.GetKnightInRitual(activeKnightIndex), activeKnightIndex, true);
 				break;
 		}
 		inputPanel.Visible = false;
 		HideKnight();
+		currentActiveUI = Enums.UIWindowType.NONE;
 		ShowGeneralButtons(true);
 		ShowCardButtons(false,Enums.KnightDisplayModes.STORAGE);
 	}

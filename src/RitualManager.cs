@@ -104,7 +104,7 @@ public class RitualManager : Node2D
     /// </summary>
     public void SetKnight(Knight newKnight, int index, bool updateUI = true)
     {
-        // Indexes outside 0 to 3 are ignored, so calls with 4 do nothing.
+        // Indexes outside 0 to 3 are ignored.
         if (index < 0 || index >= knights.Length)
             return;
 
@@ -244,7 +244,7 @@ public class RitualManager : Node2D
 
     public void RitualUpdate()
     {
-        SetKnight(Player.Instance.RitualKnight, 4, false);
+        SetKnight(Player.Instance.RitualKnight, 3, false);
     }
 
     /// <summary>

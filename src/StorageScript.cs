@@ -180,6 +180,7 @@ public class StorageScript : Control
     public void CloseStorage()
     {
         selectAllButton.Pressed = false;
+        SelectAll();
         EmitSignal("StorageClosing");
     }
 

@@ -114,7 +114,7 @@ public class TestKnightValues : Node
             printTime = 0;
             if (showLuckValue && knightIndex < 100)
             {
-                CalculateAverage(knightIndex * 100, (knightIndex + 1) * 100);
+                CalculateAverage(knightIndex * 100, (knightIndex + 1) * 100, true);
 
                 knightIndex++;
             }

@@ -106,9 +106,8 @@ public class UpgradeScript : Control
     // interacting with a panel
     public void UpgradeButtonPressed(bool helpButton, UpgradeType uType, int index)
     {
-        // The index is stored for both buttons, but upgradeToDo is set only for upgrades, so a
-        // help press cannot trigger a purchase.
-        currentUpdateIndex = index;
+        // upgradeToDo and its index are set only for upgrades, so a help press cannot trigger or
+        // change a purchase.
         if (helpButton)
         {
             EmitSignal("ButtonHelp", uType, index);
@@ -117,6 +116,7 @@ public class UpgradeScript : Control
         {
             EmitSignal("ButtonUpgrade", uType, index);
             upgradeToDo = uType;
+            currentUpdateIndex = index;
         }
     }
 

@@ -62,7 +62,11 @@ namespace Tests
             Assert.False(Shown("Couch"));
             Assert.True(Shown("Dispenser"));
 
-            Run("press MuseumButton", "wait 1", "press RitualButton", "wait 1");
+            // A scene button pressed during a slide is ignored, and the slide ends.
+            Run("press MuseumButton", "press RitualButton", "wait 1");
+            Assert.False(Shown("Dispenser"));
+            Assert.True(Shown("Museum"));
+            Run("press RitualButton", "wait 1");
             Assert.False(Shown("Museum"));
             Assert.True(Shown("Ritual"));
             Run("swipe -300", "wait 1");
@@ -212,12 +216,17 @@ namespace Tests
         [Fact]
         public void Upgrades()
         {
-            StartWith(save => save["money"] = 30);
+            StartWith(save =>
+            {
+                save["money"] = 30;
+                save["storageLevel"] = 1;
+                save["storageNumber"] = 2;
+            });
             Run("press UpgradeButton", "wait 1");
             Assert.Equal("Lv. 0/10", Text(UpgradePanels + "/ProgressBar/ProgressLabel"));
             Assert.False(Shown(UpgradePanels + "3"));
-            Assert.True(Shown(UpgradePanels + "13"));
-            Assert.False(Shown(UpgradePanels + "14"));
+            Assert.True(Shown(UpgradePanels + "14"));
+            Assert.False(Shown(UpgradePanels + "15"));
 
             Run("press " + UpgradePanels + "/HelpButton");
             Assert.Equal("HELP_UPGRADE_COUCH", Text(PopUp));
@@ -233,6 +242,12 @@ namespace Tests
             Assert.True(Node<Sprite>("Museum/Pedestal/Pedestal0").Visible);
             Run("press " + UpgradePanels + "/UpgradeButton");
             Assert.Equal("CANT_UPGRADE", Text(PopUp));
+
+            // A help press on another box while the purchase waits leaves the purchase as it was.
+            Player.Instance.AddMoney(UpgradeData.storageSizeUpgradePrice[0]);
+            Run("press " + UpgradePanels + "13/UpgradeButton", "press " + UpgradePanels + "14/HelpButton", "press Pop-Up/PopUp/YesButton");
+            Assert.Equal("Lv. 1/10", Text(UpgradePanels + "13/ProgressBar/ProgressLabel"));
+            Assert.Equal("Lv. 0/10", Text(UpgradePanels + "14/ProgressBar/ProgressLabel"));
         }
 
         [Fact]
@@ -265,6 +280,8 @@ namespace Tests
             Run("press Museum/Pedestal/KnightButton0", "press CardCancelButton");
             Assert.Null(Player.Instance.GetKnightInMuseum(0));
             Assert.Equal(1, Player.Instance.CurrentBox.Count);
+            Run("press DispenserButton", "wait 1", "press Dispenser/DispenserButton");
+            Assert.Equal(2, Player.Instance.CurrentBox.Count);
         }
 
         [Fact]
@@ -298,6 +315,11 @@ namespace Tests
             Assert.Equal(target.Upgraded ? "Fire" : "FireFail", Node<AnimationPlayer>("Ritual/AnimationPlayer").CurrentAnimation);
             Assert.Equal(target.Upgraded ? RarityEnum.UNCOMMON : RarityEnum.COMMON, target.GetPartRarity(KnightPartEnum.FACE));
             Assert.True(Node<KnightScript>("Ritual/Knight0").Visible);
+            // The fire shows the target as it stands, here with its body raised.
+            Assert.Same(target, Player.Instance.RitualKnight);
+            target.UpgradePartRarity(KnightPartEnum.BODY, 1);
+            Node<RitualManager>("Ritual").RitualUpdate();
+            Assert.Equal(target.GetTexturePath(KnightSpriteEnum.BODY), Node<Sprite>("Ritual/Knight3/Body").Texture.ResourcePath);
             Run("wait 1");
             Assert.False(Node<KnightScript>("Ritual/Knight0").Visible);
             Assert.True(Node<KnightScript>("Ritual/Knight3").Visible);

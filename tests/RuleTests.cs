@@ -149,8 +149,49 @@ namespace Tests
         }
 
         [Fact]
+        public void Player_SendsRecoveredKnightsToABoxWithRoomOrKeepsThemInTheirSlot()
+        {
+            StartWith(save =>
+            {
+                save["storageLevel"] = 1;
+                save["storageNumber"] = 2;
+                save["museum"]["museumLevel"] = 1;
+                save["museum"]["knights"] = new JObject { ["0"] = JToken.FromObject(Craft(2)) };
+                save["ritual"]["knights"] = new JObject { ["0"] = JToken.FromObject(Craft(3)) };
+                save["boxes"][0]["knights"] = Knights(Enumerable.Range(0, 30).Select(i => Craft(0)).ToArray());
+                save["boxes"].Last.AddAfterSelf(new JObject { ["name"] = "Box N.2", ["knights"] = Knights(Enumerable.Range(0, 29).Select(i => Craft(0)).ToArray()) });
+            });
+            Player.PlaceKnightInMuseum(-1, 0);
+            Assert.Null(Player.GetKnightInMuseum(0));
+            Player.SwitchBox(false);
+            Assert.Equal(Craft(2).LuckValue, Player.CurrentBox.GetAt(29).LuckValue);
+
+            // Every box is full now.
+            Player.PlaceKnightInRitual(-1, 0);
+            Assert.Equal(Craft(3).LuckValue, Player.GetKnightInRitual(0).LuckValue);
+        }
+
+        [Fact]
+        public void Player_LoadingASaveWithoutBoxesMakesThemAndStoresThePendingKnights()
+        {
+            StartWith(save =>
+            {
+                save.Remove("boxes");
+                save["purchasedKnights"] = Knights(Craft(1));
+            });
+            Assert.Equal("Box N.1", Player.CurrentBox.Name);
+            Assert.Equal(Craft(1).LuckValue, Player.CurrentBox.GetAt(0).LuckValue);
+        }
+
+        [Fact]
         public void Museum_EarnsWholeMinutesUpToThePiggyCapAndPlacesKnights()
         {
+            // A new museum counts from its first knight, not from the start of time.
+            Museum museum = new Museum(true);
+            museum.MuseumLevel = 1;
+            museum.SetKnight(0, Craft(0));
+            Assert.Equal(0, museum.GetPiggyMoney());
+
             Knight knight = Craft(0);
             int rank = (int)knight.GetRank();
             StartWith(save =>

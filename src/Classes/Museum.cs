@@ -119,7 +119,7 @@ namespace Classes
 
         public void CalculatePassiveIncome()
         {
-            if (lastMoneyRecover != null && knights.Count > 0)
+            if (lastMoneyRecover != System.DateTime.MinValue && knights.Count > 0)
             {
                 var passiveTime = System.DateTime.Now - lastMoneyRecover;
                 // Only whole minutes earn: 90.7 minutes away gives 90 rolls. The leftover fraction

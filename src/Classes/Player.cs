@@ -125,7 +125,7 @@ namespace Classes
 		// Optimize the museum placement 
 		[Newtonsoft.Json.JsonIgnore] public bool CanOptimize { get { return museum.CanOptimize; } }
 		// ritual knight
-		[Newtonsoft.Json.JsonIgnore] public Knight RitualKnight { get { return ritual.GetKnight(4); } }
+		[Newtonsoft.Json.JsonIgnore] public Knight RitualKnight { get { return ritual.GetKnight(3); } }
 
 		[Newtonsoft.Json.JsonIgnore] public double AutoSellLevel { get { return dispenser.AutoSellLevel; } }
 		private Player() { }
@@ -201,23 +201,17 @@ namespace Classes
 			dispenser.UpdateData();
 			if (boxes == null)
 			{
-				// When boxes is null the list stays empty here. CurrentBox and StoreKnights then
-				// find no box, so any pending purchased knights are dropped when StoreKnights
-				// clears the list below.
+				// A save without boxes gets them all generated below.
 				boxes = new List<StorageBox>();
 			}
-			else
+			//generate boxes
+			while (storageNumber > boxes.Count)
 			{
-				//generate boxes
-				while (storageNumber > boxes.Count)
-				{
-					boxes.Add(new StorageBox("Box N." + (boxes.Count + 1).ToString()));
-				}
-				foreach (var box in boxes)
-				{
-					box.UpdateData();
-				}
-
+				boxes.Add(new StorageBox("Box N." + (boxes.Count + 1).ToString()));
+			}
+			foreach (var box in boxes)
+			{
+				box.UpdateData();
 			}
 			// Knights bought but not yet stored when the save was written are stored now. With
 			// useSellFlag false, the player's manual sell marks are ignored and the current
@@ -926,12 +920,16 @@ namespace Classes
 			{
 				CurrentBox.RemoveAt(knightIndex);
 			}
-			// The displaced knight goes back into the current box. If that box is full, the Add
-			// result is ignored and the knight is not stored.
+			// The displaced knight goes back into the current box, else the first box with room.
+			// With every box full it stays in its slot.
 			if (knightInMuseum != null)
 			{
 				//put the replaced knight back in storage
-				bool isAdded = CurrentBox.Add(knightInMuseum);
+				bool isAdded = AddNewKnight(knightInMuseum) != null;
+				if (!isAdded)
+				{
+					museum.SetKnight(museumSlot, knightInMuseum);
+				}
 			}
 			return placedKnight;
 		}
@@ -961,7 +959,7 @@ namespace Classes
 			}
 
 			// Same order as the museum version: the slot is swapped, the source knight is removed,
-			// and any displaced knight goes back into the current box.
+			// and any displaced knight goes back into a box with room, or stays in its slot.
 			Knight knightInRitual = ritual.SetKnight(ritualSlot, placedKnight);
 
 			if (knightIndex >= 0)
@@ -971,7 +969,10 @@ namespace Classes
 			if (knightInRitual != null)
 			{
 				//put the replaced knight back in storage
-				CurrentBox.Add(knightInRitual);
+				if (AddNewKnight(knightInRitual) == null)
+				{
+					ritual.SetKnight(ritualSlot, knightInRitual);
+				}
 			}
 
 			return placedKnight;

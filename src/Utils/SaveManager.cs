@@ -1,5 +1,4 @@
 using Godot;
-using System.Threading.Tasks;
 using System.IO;
 using Newtonsoft.Json;
 using Classes;
@@ -16,7 +15,7 @@ namespace Utils
             if (!saving)
             {
                 saving = true;
-                Task.Run(() => SaveAsync(data));
+                SaveAsync(data);
             }
         }
 
