@@ -61,7 +61,7 @@ public class CapsuleLaunch : TextureRect
 
         myTween.Connect("tween_completed", this, "EndSingleTween");
 
-        capsuleScene = GD.Load<PackedScene>("res://Nodes/Capsule.tscn").Instance<CapsuleScript>();
+        capsuleScene = GD.Load<PackedScene>(ResourcePaths.capsuleScene).Instance<CapsuleScript>();
     }
 
     //Draw capsules node.
@@ -95,9 +95,9 @@ public class CapsuleLaunch : TextureRect
 
         lastPosition = CapsuleDrawData.endPosition;
         capsuleSize = CapsuleDrawData.size;
-        capsuleOffset = 200;
+        capsuleOffset = CapsuleDrawData.offset;
 
-        maxColumns = 5;
+        maxColumns = CapsuleDrawData.columnNumber;
         maxRows = CapsuleDrawData.rowNumbers[index];
 
         capsuleContainer.RectMinSize = new Vector2(1080, CapsuleDrawData.panelHeight[index]);

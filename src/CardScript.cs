@@ -300,12 +300,12 @@ public class CardScript : Control
             if(newKnight.LeftHanded)
 			{
 				rightHandIcon.Texture =
-					GD.Load<Texture>("res://Sprites/UI/Card/Icon_Left_Hand.png");
+					GD.Load<Texture>(Constants.ResourcePaths.leftHandIconPath);
 			}
 			else
 			{
 				rightHandIcon.Texture = GD.Load<Texture>(
-					"res://Sprites/UI/Card/Icon_Right_Hand.png");
+					Constants.ResourcePaths.rightHandIconPath);
 			}
 			if(newKnight.CapsuleType == Enums.CapsuleTypes.NORMAL)
 			{
@@ -321,7 +321,7 @@ public class CardScript : Control
 			{
 				upgradeIcon.Visible = true;
                 upgradeIcon.Texture = GD.Load<Texture>(
-                    "res://Sprites/UI/Card/upgraded_icon.png");
+                    Constants.ResourcePaths.knightUpgradeIconPath);
             }
 			else
 			{

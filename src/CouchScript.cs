@@ -21,7 +21,7 @@ public class CouchScript : Node2D
         couchButton = GetNode<TextureButton>("CouchButton");
         // A single template instance is kept and duplicated for each coin; it is never added to
         // the tree.
-        coinScene = GD.Load<PackedScene>("res://Nodes/Coin.tscn").Instance<CoinScript>();
+        coinScene = GD.Load<PackedScene>(Constants.ResourcePaths.coinScene).Instance<CoinScript>();
         SetProcess(true);
     }
 

@@ -65,7 +65,7 @@ public class DispenserScript : Node2D
 
         // One knight instance is created here and reused for every capsule; LoadKnight swaps its
         // contents.
-        myKnightScript = GD.Load<PackedScene>("res://Nodes/Knight.tscn").Instance<KnightScript>();
+        myKnightScript = GD.Load<PackedScene>(Constants.ResourcePaths.knightScene).Instance<KnightScript>();
         knightParent.AddChild(myKnightScript);
         myKnightScript.Position = Vector2.Zero;
     }

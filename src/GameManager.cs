@@ -143,7 +143,7 @@ public class GameManager : Node
 		mainTimer.Connect("timeout", this, nameof(TimerTimeOut));
 
 		// Loaded once in _Ready and reused as the template for every money float.
-		floatingMoneyScene = ResourceLoader.Load<PackedScene>("res://Nodes/FloatingMoney.tscn").Instance<FloatingMoney>();
+		floatingMoneyScene = ResourceLoader.Load<PackedScene>(Constants.ResourcePaths.floatingCoinScene).Instance<FloatingMoney>();
 		
 		Classes.Player.Instance.SetMoneyPanel(uIMoney);
 		
@@ -430,11 +430,11 @@ public class GameManager : Node
 				// true, unsell when it is false.
 				if(activeKnightFlag)
 				{
-					cardIcon.Texture = GD.Load<Texture>("res://Sprites/UI/sell_icon.png");
+					cardIcon.Texture = GD.Load<Texture>(Constants.ResourcePaths.sellIcon);
 				}
 				else
 				{
-					cardIcon.Texture = GD.Load<Texture>("res://Sprites/UI/unsell_icon.png");
+					cardIcon.Texture = GD.Load<Texture>(Constants.ResourcePaths.unSellIcon);
 				}
 				break;
 			case Enums.KnightDisplayModes.RITUAL:
@@ -443,7 +443,7 @@ public class GameManager : Node
 				cardButton.Visible = show;
 				cardButton.AnchorLeft = 0.30f;
 				cardButton.AnchorRight = 0.44f;
-				cardIcon.Texture = GD.Load<Texture>("res://Sprites/UI/exchange_icon.png");
+				cardIcon.Texture = GD.Load<Texture>(Constants.ResourcePaths.exchangeIcon);
 				break;
 			default:
 				cardButton.Visible = false;

@@ -37,7 +37,7 @@ public class KnightScript : Node2D
         animPlayer.Stop();
 
         //Load Sprites
-        sprites = new Sprite[11];
+        sprites = new Sprite[(int)KnightSpriteEnum.SPRITE_COUNT];
 
         for (int i = 0; i < sprites.Length; i++)
         {

@@ -206,7 +206,7 @@ public class KnightStoragePanel : TextureRect
 			if(newKnight.Upgraded)
 			{
 				upgradeIcon.Visible = true;
-				upgradeIcon.Texture = GD.Load<Texture>("res://Sprites/UI/Card/upgraded_icon.png");
+				upgradeIcon.Texture = GD.Load<Texture>(Constants.ResourcePaths.knightUpgradeIconPath);
 
 			}
 			else
@@ -293,8 +293,8 @@ public class KnightStoragePanel : TextureRect
 							nameCopied = true;
 							nameLabels[3].Text = "     ";
 							// One copy is appended after a spacer so the text appears to wrap
-							// round. Flag 7 duplicates signals, groups and scripts.
-							nameContainerCopy = (HBoxContainer)nameContainer.Duplicate(7);
+							// round.
+							nameContainerCopy = (HBoxContainer)nameContainer.Duplicate((int)(Node.DuplicateFlags.Signals | Node.DuplicateFlags.Groups | Node.DuplicateFlags.Scripts));
 							nameContainerParent.AddChild(nameContainerCopy);
 
 						}

@@ -81,11 +81,11 @@ public class MuseumScript : Node2D
     {
         if (Player.Instance.PiggyBankFull)
         {
-            piggyBankSprite.Texture = (Texture)GD.Load("res://Sprites/Museum/FullPiggyBank.png");
+            piggyBankSprite.Texture = (Texture)GD.Load(Constants.ResourcePaths.fullPiggyPath);
         }
         else
         {
-            piggyBankSprite.Texture = (Texture)GD.Load("res://Sprites/Museum/PiggyBank.png");
+            piggyBankSprite.Texture = (Texture)GD.Load(Constants.ResourcePaths.normalPiggyPath);
         }
         // MuseumLevel must not exceed the number of pedestals found in _Ready, or the list
         // indexing throws.

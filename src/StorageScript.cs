@@ -104,7 +104,7 @@ public class StorageScript : Control
 
         // A single template panel is instanced here and is never added to the tree; CreatePanels
         // duplicates it.
-        knightPanelScene = ResourceLoader.Load<PackedScene>("res://Scenes/UI/KnightStoragePanel.tscn").Instance<KnightStoragePanel>();
+        knightPanelScene = ResourceLoader.Load<PackedScene>(Constants.ResourcePaths.knightStoragePanelScene).Instance<KnightStoragePanel>();
         // Panels must exist before any Show or Sort call, since those index children directly by
         // box position.
         CreatePanels();
@@ -151,9 +151,9 @@ public class StorageScript : Control
     {
         KnightStoragePanel newPanel;
         
-        // Fixed pool of 100 reused panels; SortKnight indexes child i for box slot i, so a box
-        // holding more than 100 would index past the pool.
-        for(int i = 0; i < 100; i++)
+        // Fixed pool of reused panels, one per slot of the largest box; SortKnight indexes child i
+        // for box slot i, so a box holding more than maxStorageSize would index past the pool.
+        for(int i = 0; i < Constants.UpgradeData.maxStorageSize; i++)
         {
             newPanel = (KnightStoragePanel)knightPanelScene.Duplicate((int)(DuplicateFlags.Signals | DuplicateFlags.Groups | DuplicateFlags.Scripts));
             knightListContainer.AddChild(newPanel);
@@ -506,7 +506,7 @@ public class StorageScript : Control
     public void MarkSelected(int index)
     {
         // Only mark values 0 to 6 are accepted from the popup; anything else is ignored.
-        if (index >= 0 && index < 7)
+        if (index >= 0 && index < (int)FilterMarkEnum.MAX)
         {
             currentMarkToDo = (FilterMarkEnum)index;
             MarkSelectedPanels();

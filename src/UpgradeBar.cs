@@ -21,13 +21,13 @@ public class UpgradeBar : TextureProgress
         switch (levelMax)
         {
             case (5):
-                TextureOver = ResourceLoader.Load<Texture>("res://Sprites/UI/Upgrade/ProgressBarTop5.png");
+                TextureOver = ResourceLoader.Load<Texture>(ResourcePaths.progressBar5Level);
                 break;
             case (10):
-                TextureOver = ResourceLoader.Load<Texture>("res://Sprites/UI/Upgrade/ProgressBarTop10.png");
+                TextureOver = ResourceLoader.Load<Texture>(ResourcePaths.progressBar10Level);
                 break;
             default:
-                TextureOver = ResourceLoader.Load<Texture>("res://Sprites/UI/Upgrade/ProgressBarTop.png");
+                TextureOver = ResourceLoader.Load<Texture>(ResourcePaths.progressBarNoLevel);
                 break;
         }
         SetLevel(currentLevel);

@@ -36,7 +36,7 @@ public class UpgradeScript : Control
         upgradeParent = GetNode<VBoxContainer>("MainPanel/ScrollView/UpgradeContainer");
         panels = new List<UpgradePanel>();
 
-        upgradePanelScene = ResourceLoader.Load<PackedScene>("res://Scenes/UI/UpgradePanel.tscn").Instance<UpgradePanel>();
+        upgradePanelScene = ResourceLoader.Load<PackedScene>(Constants.ResourcePaths.upgradePanelScene).Instance<UpgradePanel>();
     }
 
     // instantiate all panels
