@@ -426,7 +426,7 @@ public class CapsuleLaunch : TextureRect
             waitingCount = combos[0].Length;
 
             bool shouldPropagate = false;
-            int posX = 0, posY = 0, comboLevel = (int)Player.Instance.ComboLevel - 1;
+            int posX = 0, posY = 0, comboLevel = Player.Instance.ComboLevel - 1;
             int colorCode = combos[0].ColorCode;
 
             if(Player.Instance.CanComboPropagate)

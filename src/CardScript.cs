@@ -194,9 +194,6 @@ public class CardScript : Control
 			int i_rank = (int)newKnight.GetRank();
 			cardBorder.SelfModulate = Constants.ColorData.rankColors[i_rank, 2];
 
-			rankName.Text = "RANK_" + i_rank;
-
-			// This overwrites the text set just above, so only the "SMALL_RANK_" key is shown.
 			rankName.Text = "SMALL_RANK_" + i_rank;
 			rankName.AddColorOverride("font_color", cardBorder.SelfModulate);
 			rankName.AddColorOverride(

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 /// </summary>
 public class CouchScript : Node2D
 {
-    CoinScript coinClone { get; set; }
     CoinScript coinScene;
     AnimationPlayer animationPlayer;
     Sprite couchSprite;
@@ -32,7 +31,7 @@ public class CouchScript : Node2D
         foreach (int index in coinIndexes)
         {
 
-            coinClone = (CoinScript)coinScene.Duplicate((int)(Node.DuplicateFlags.Signals | Node.DuplicateFlags.Groups | Node.DuplicateFlags.Scripts));
+            CoinScript coinClone = (CoinScript)coinScene.Duplicate((int)(Node.DuplicateFlags.Signals | Node.DuplicateFlags.Groups | Node.DuplicateFlags.Scripts));
             AddChild(coinClone);
             // The position is set after AddChild so the global position resolves within the tree.
             coinClone.GlobalPosition = couchSprite.GlobalPosition;

@@ -86,8 +86,7 @@ public class DispenserScript : Node2D
                 multiBuyLabel.Visible = true;
                 multipleBuyButton.Visible = true;
 
-                int currentMultiBuy = Classes.Player.Instance.MultiBuyLevel;
-                UpdateMultiBuy(currentMultiBuy);
+                UpdateMultiBuy(Classes.Player.Instance.MultiBuyLevel);
             }
             else
             {
@@ -100,8 +99,7 @@ public class DispenserScript : Node2D
                 autoSellLabel.Visible = true;
                 AutoSellButton.Visible = true;
 
-                double currentAutoSell = Classes.Player.Instance.AutoSellLevel;
-                UpdateAutoSell(currentAutoSell);
+                UpdateAutoSell(Classes.Player.Instance.AutoSellLevel);
             }
             else
             {
@@ -245,8 +243,7 @@ public class DispenserScript : Node2D
     /// </summary>
     public void AutoSell()
     {
-        double newValue = Classes.Player.Instance.GetNextAutoSell();
-        UpdateAutoSell(newValue);
+        UpdateAutoSell(Classes.Player.Instance.GetNextAutoSell());
     }
 
     /// <summary>
@@ -255,8 +252,7 @@ public class DispenserScript : Node2D
     /// </summary>
     public void MultipleBuy()
     {
-        int newValue = Classes.Player.Instance.GetNextMultiBuy();
-        UpdateMultiBuy(newValue);
+        UpdateMultiBuy(Classes.Player.Instance.GetNextMultiBuy());
     }
     #endregion
 

@@ -119,7 +119,7 @@ public class KnightScript : Node2D
                 // The tint is reset to white so a colour from an earlier knight does not carry
                 // over to untinted parts.
                 sprites[i].SelfModulate = Colors.White;
-                sprites[i].Texture = (Texture)GD.Load<Texture>(texturePath);
+                sprites[i].Texture = GD.Load<Texture>(texturePath);
 
                 switch ((KnightSpriteEnum)i)
                 {
@@ -128,7 +128,7 @@ public class KnightScript : Node2D
                     case KnightSpriteEnum.CAPE_COLOR:
                     case KnightSpriteEnum.LEFT_HAND_ENCHANT:
                     case KnightSpriteEnum.RIGHT_HAND_ENCHANT:
-                        sprites[i].SelfModulate = (Color)knightData.GetPartColor((KnightSpriteEnum)i);
+                        sprites[i].SelfModulate = knightData.GetPartColor((KnightSpriteEnum)i);
                         break;
                 }
             }

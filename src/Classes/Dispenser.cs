@@ -257,7 +257,7 @@ namespace Classes
             else
 			{
                 // sets it back to 0;
-                this.autoSellLevel = (double)0;
+                this.autoSellLevel = 0;
 			}
 
 			return this.autoSellLevel;

@@ -120,7 +120,7 @@ namespace Classes
 		[Newtonsoft.Json.JsonIgnore] public bool CanCombo { get { return dispenser.CanCombo; } }
 		[Newtonsoft.Json.JsonIgnore] public bool CanComboPropagate { get { return dispenser.CanComboPropagate; } }
 
-		public CapsuleBoosts ComboLevel { get => (CapsuleBoosts)dispenser.ComboLevel; }
+		public int ComboLevel { get => dispenser.ComboLevel; }
 
 		// Optimize the museum placement 
 		[Newtonsoft.Json.JsonIgnore] public bool CanOptimize { get { return museum.CanOptimize; } }

@@ -300,8 +300,7 @@ namespace Classes
         /// </summary>
         private bool IsPartUpgradable(Enums.KnightPartEnum part)
         {
-            int groupMinRarity = (int)Enums.RarityEnum.MAX;
-            groupMinRarity = GetMinimumRarity(part);
+            int groupMinRarity = GetMinimumRarity(part);
             int knightPart = knights[3].GetPartRarityIndex(part);
 
             if (knightPart == -1
