@@ -272,9 +272,9 @@ public class CapsuleLaunch : TextureRect
     {
         combos = new List<Combo>();
 
-        //VerticalDetection
-        bool isVerticalCombo = false;
-        int comboDetection = 0;
+        //Horizontal and vertical detection
+        bool isHorizontalCombo = false;
+        int horizontalComboDetection = 0;
 
         int[] verticalIndexes = new int[capsuleArray.GetLength(0)];
         int[] verticalComboDetections = new int[capsuleArray.GetLength(0)];
@@ -295,10 +295,10 @@ public class CapsuleLaunch : TextureRect
 
         for (int i = 0; i < capsuleArray.GetLength(1); i++)
         {
-            isVerticalCombo = true;
+            isHorizontalCombo = true;
             // -1 is taken as a bonus colour here, so the first real colour in the row sets the run
             // colour.
-            comboDetection = -1;
+            horizontalComboDetection = -1;
 
             // A diagonal starting at row i reaches row i+4, so it can start only where four more
             // rows exist.
@@ -320,13 +320,13 @@ public class CapsuleLaunch : TextureRect
                 int currentColor = capsuleArray[j, i].ColorIndex;
 
                 //horizontal combo
-                if (CapsuleDrawData.IsBonusColor(comboDetection))
+                if (CapsuleDrawData.IsBonusColor(horizontalComboDetection))
                 {
-                    comboDetection = currentColor;
+                    horizontalComboDetection = currentColor;
                 }
-                else if (!CapsuleDrawData.IsBonusColor(currentColor) && comboDetection != currentColor)
+                else if (!CapsuleDrawData.IsBonusColor(currentColor) && horizontalComboDetection != currentColor)
                 {
-                    isVerticalCombo = false;
+                    isHorizontalCombo = false;
                 }
 
                 //vertical combo
@@ -380,9 +380,9 @@ public class CapsuleLaunch : TextureRect
                 }
             }
 
-            if (isVerticalCombo)
+            if (isHorizontalCombo)
             {
-                combos.Add(new Combo(new Coord(0, i), new Coord(capsuleArray.GetLength(0) - 1, i), ComboEnum.HORIZONTAL, comboDetection, capsuleArray.GetLength(0)));
+                combos.Add(new Combo(new Coord(0, i), new Coord(capsuleArray.GetLength(0) - 1, i), ComboEnum.HORIZONTAL, horizontalComboDetection, capsuleArray.GetLength(0)));
             }
 
             if (isLeftDiagCombo)

@@ -191,15 +191,15 @@ public class CardScript : Control
 		if (newKnight != null)
 		{
 			//Border & Rank
-			int i_rank = (int)newKnight.GetRank();
-			cardBorder.SelfModulate = Constants.ColorData.rankColors[i_rank, 2];
+			int rankIndex = (int)newKnight.GetRank();
+			cardBorder.SelfModulate = Constants.ColorData.rankColors[rankIndex, 2];
 
-			rankName.Text = "SMALL_RANK_" + i_rank;
+			rankName.Text = "SMALL_RANK_" + rankIndex;
 			rankName.AddColorOverride("font_color", cardBorder.SelfModulate);
 			rankName.AddColorOverride(
-				"font_outline_modulate", Constants.ColorData.rankColors[i_rank, 1]);
+				"font_outline_modulate", Constants.ColorData.rankColors[rankIndex, 1]);
 
-			cardCenter.SelfModulate = Constants.ColorData.rankColors[i_rank, 0];
+			cardCenter.SelfModulate = Constants.ColorData.rankColors[rankIndex, 0];
             //BG Panels
             for (int i = 0; i < 9; i++)
             {
@@ -210,10 +210,10 @@ public class CardScript : Control
 
                 // All Panels
                 partNameLabels[i].Text = newKnight.GetNameString((Enums.KnightPartEnum)i);
-                int localRarityInt =newKnight.GetPartRarityIndex((Enums.KnightPartEnum)i);
+                int rarityIndex =newKnight.GetPartRarityIndex((Enums.KnightPartEnum)i);
                 // A negative rarity index means no rarity. It falls back to text colour 0 and
                 // letter icon 5 so neither array is indexed with a negative value.
-                if(localRarityInt<0)
+                if(rarityIndex<0)
                 {
                     partNameLabels[i].SelfModulate =Constants.ColorData.textColors[0];
                     rarityPartTextures[i].Texture = GD.Load<Texture>(
@@ -222,9 +222,9 @@ public class CardScript : Control
                 else
                 {
                     partNameLabels[i].SelfModulate =
-                        Constants.ColorData.textColors[localRarityInt];
+                        Constants.ColorData.textColors[rarityIndex];
                     rarityPartTextures[i].Texture = GD.Load<Texture>(
-                        Constants.ResourcePaths.lettersPath[localRarityInt]);
+                        Constants.ResourcePaths.lettersPath[rarityIndex]);
                 }
             }
             // Armor & Body & Face

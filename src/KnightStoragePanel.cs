@@ -160,14 +160,14 @@ public class KnightStoragePanel : TextureRect
 					knightParts[i].FlipH = false;
 			}
 			
-			Enums.RarityEnum smallerRarity = Enums.RarityEnum.NONE;
+			Enums.RarityEnum nameRarity = Enums.RarityEnum.NONE;
 
-			// Enum values 9 to 11 are the name parts, written to nameLabels 0 to 2. smallerRarity
+			// Enum values 9 to 11 are the name parts, written to nameLabels 0 to 2. nameRarity
 			// ends up holding the value for part 11 only, the last one read.
 			for(int i = 9; i < 12; i++)
 			{
 				nameLabels[i - 9].Text = newKnight.GetNameString((Enums.KnightPartEnum)i);
-				smallerRarity = newKnight.GetPartRarity((Enums.KnightPartEnum)i);
+				nameRarity = newKnight.GetPartRarity((Enums.KnightPartEnum)i);
 				nameLabels[i - 9].SelfModulate = Constants.ColorData.textColors[newKnight.GetPartRarityIndex((Enums.KnightPartEnum)i)];
 			}
 
@@ -176,7 +176,7 @@ public class KnightStoragePanel : TextureRect
 				nameLabels[4].SelfModulate = nameLabels[0].SelfModulate;
 				// The border is indexed by the rarity enum's integer value, so the border list
 				// must follow that enum's order.
-				nameBorder.Texture = GD.Load<Texture>(Constants.ResourcePaths.smallNameBorders[(int)smallerRarity]);
+				nameBorder.Texture = GD.Load<Texture>(Constants.ResourcePaths.smallNameBorders[(int)nameRarity]);
 			}
 			else
 			{

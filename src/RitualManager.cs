@@ -226,11 +226,11 @@ public class RitualManager : Node2D
 
                     break;
                 case Enums.GameErrors.NO_MONEY:
-                    string temp = Tr("CANT_PAY_RITUAL");
+                    string message = Tr("CANT_PAY_RITUAL");
                     // The translated message carries a {money} placeholder that is filled with the
                     // formatted cost.
-                    temp = temp.Replace("{money}", Utils.BigNumbers.GetText(cost));
-                    EmitSignal("ShowPopUp", Enums.PopUpTypeEnum.ERROR, temp, 0);
+                    message = message.Replace("{money}", Utils.BigNumbers.GetText(cost));
+                    EmitSignal("ShowPopUp", Enums.PopUpTypeEnum.ERROR, message, 0);
                     break;
                 case Enums.GameErrors.MISSING_KNIGHT:
                     EmitSignal("ShowPopUp", Enums.PopUpTypeEnum.ERROR, "CANT_DO_RITUAL", 0);

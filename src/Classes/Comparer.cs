@@ -22,7 +22,7 @@ namespace Classes
                 return -1;
             }
 
-            // Sortiert nach LuckValue in absteigender Reihenfolge
+            // Sorts by LuckValue in descending order
             if (knight1.LuckValue > knight2.LuckValue)
             {
                 return -1;
@@ -54,7 +54,7 @@ namespace Classes
                 return 1;
             }
 
-            // Sortiert nach LuckValue in aufsteigender Reihenfolge
+            // Sorts by LuckValue in ascending order
             if (knight1.LuckValue > knight2.LuckValue)
             {
                 return 1;

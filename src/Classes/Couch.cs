@@ -56,11 +56,11 @@ namespace Classes
             // the budget stays non-negative, so a larger budget yields more coins on average.
             while ((chance -= Utils.Randomizer.Range(9999, 0)) >= 0)
             {
-                int k = Utils.Randomizer.Range(9999, 0);
+                int roll = Utils.Randomizer.Range(9999, 0);
                 int i;
-                // Scans columns from last to first and stops at the first threshold k does not
+                // Scans columns from last to first and stops at the first threshold roll does not
                 // exceed. Column 0 is the fallback, and the column index is the coin value.
-                for (i = Constants.Probability.coinProbabilities.GetLength(1) - 1; i > 0 && k > Constants.Probability.coinProbabilities[CurrentLevel, i]; --i) { }
+                for (i = Constants.Probability.coinProbabilities.GetLength(1) - 1; i > 0 && roll > Constants.Probability.coinProbabilities[CurrentLevel, i]; --i) { }
                 result.Add(i);
             }
             return result;

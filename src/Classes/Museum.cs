@@ -190,7 +190,7 @@ namespace Classes
         private void GeneratePassiveMoney()
         {
             int currentRank;
-            float baeCalculatedEarnings = 0;
+            float calculatedEarnings = 0;
             float reduction;
             foreach (var knight in knights)
             {
@@ -200,10 +200,10 @@ namespace Classes
                 // Upgraded knights earn a quarter.
                 if (knight.Value.Upgraded)
                     reduction = 0.25f;
-                baeCalculatedEarnings += Utils.Randomizer.Range(GameData.knightEarnings[currentRank, 0], GameData.knightEarnings[currentRank, 1]) * GameData.knightCapsuleMuseumFactor[(int)knight.Value.CapsuleType] * reduction ;
+                calculatedEarnings += Utils.Randomizer.Range(GameData.knightEarnings[currentRank, 0], GameData.knightEarnings[currentRank, 1]) * GameData.knightCapsuleMuseumFactor[(int)knight.Value.CapsuleType] * reduction ;
             }
 
-            piggyMoney += baeCalculatedEarnings;
+            piggyMoney += calculatedEarnings;
             // One minute's roll can overshoot the cap, so the total is clamped.
             if (piggyMoney > piggyBankLimit)
                 piggyMoney = piggyBankLimit;

@@ -282,13 +282,13 @@ namespace Classes
         private int GetMinimumRarity(Enums.KnightPartEnum part)
         {
             int groupMinRarity = (int)Enums.RarityEnum.MAX;
-            int tmpMinRarity = 0;
+            int knightRarity = 0;
             for (int knight = 0; knight < 3; knight++)
             {
-                tmpMinRarity = knights[knight].GetPartRarityIndex(part);
-                if (tmpMinRarity < groupMinRarity)
+                knightRarity = knights[knight].GetPartRarityIndex(part);
+                if (knightRarity < groupMinRarity)
                 {
-                    groupMinRarity = tmpMinRarity;
+                    groupMinRarity = knightRarity;
                 }
             }
             return groupMinRarity;

@@ -55,7 +55,7 @@ namespace Utils
             string baseFile = OS.GetUserDataDir();
             string trueFile = baseFile + "/knight.json";
             string backupFile = baseFile + "/knightBack.json";
-            string secondClash = baseFile + "/knightBack2.json";
+            string secondBackupFile = baseFile + "/knightBack2.json";
             try
             {
                 // The main file wins; whatever loads is also copied to knightBack2 as a last
@@ -63,20 +63,20 @@ namespace Utils
                 if (File.Exists(trueFile))
                 {
                     loaded = JsonConvert.DeserializeObject<Player>(File.ReadAllText(trueFile));
-                    if (File.Exists(secondClash))
+                    if (File.Exists(secondBackupFile))
                     {
-                        File.Delete(secondClash);
+                        File.Delete(secondBackupFile);
                     }
-                    File.Copy(trueFile, secondClash);
+                    File.Copy(trueFile, secondBackupFile);
                 }
                 else if (File.Exists(backupFile))
                 {
                     loaded = JsonConvert.DeserializeObject<Player>(File.ReadAllText(backupFile));
-                    if (File.Exists(secondClash))
+                    if (File.Exists(secondBackupFile))
                     {
-                        File.Delete(secondClash);
+                        File.Delete(secondBackupFile);
                     }
-                    File.Copy(backupFile, secondClash);
+                    File.Copy(backupFile, secondBackupFile);
                 }
             }
             catch (System.Exception e)
@@ -91,9 +91,9 @@ namespace Utils
                     {
                         loaded = JsonConvert.DeserializeObject<Player>(File.ReadAllText(backupFile));
                     }
-                    else if (File.Exists(secondClash))
+                    else if (File.Exists(secondBackupFile))
                     {
-                        loaded = JsonConvert.DeserializeObject<Player>(File.ReadAllText(secondClash));
+                        loaded = JsonConvert.DeserializeObject<Player>(File.ReadAllText(secondBackupFile));
                     }
                 }
                 catch (System.Exception e2)
@@ -102,9 +102,9 @@ namespace Utils
                     GD.Print("error loading backup:" + e2);
                     try
                     {
-                        if (File.Exists(secondClash))
+                        if (File.Exists(secondBackupFile))
                         {
-                            loaded = JsonConvert.DeserializeObject<Player>(File.ReadAllText(secondClash));
+                            loaded = JsonConvert.DeserializeObject<Player>(File.ReadAllText(secondBackupFile));
                         }
                     }
                     catch (System.Exception e3)
