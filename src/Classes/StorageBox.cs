@@ -51,9 +51,9 @@ namespace Classes
         [JsonIgnore]
         public int RemainingSlots { get { return maxSize - knights.Count; } }
 
-        public StorageBox(string n)
+        public StorageBox(string boxName)
         {
-            name = n;
+            name = boxName;
             knights = new List<Knight>();
             SizeLevel = 0;
         }

@@ -19,17 +19,17 @@ namespace Structures
         public KnightPart pedestal;
         public bool leftHanded;
 
-        public KnightStruct(KnightPart h, KnightPart a, KnightPart c, KnightPart mh, KnightPart mhe, KnightPart oh, KnightPart ohe, KnightPart p, bool lh)
+        public KnightStruct(KnightPart helmet, KnightPart armor, KnightPart cape, KnightPart mainHand, KnightPart mainHandEnchant, KnightPart offHand, KnightPart offHandEnchant, KnightPart pedestal, bool leftHanded)
         {
-            this.helmet = h;
-            this.armor = a;
-            this.cape = c;
-            this.mainHand = mh;
-            this.mainHandEnchant = mhe;
-            this.offHand = oh;
-            this.offHandEnchant = ohe;
-            this.pedestal = p;
-            this.leftHanded = lh;
+            this.helmet = helmet;
+            this.armor = armor;
+            this.cape = cape;
+            this.mainHand = mainHand;
+            this.mainHandEnchant = mainHandEnchant;
+            this.offHand = offHand;
+            this.offHandEnchant = offHandEnchant;
+            this.pedestal = pedestal;
+            this.leftHanded = leftHanded;
         }
     }
 
@@ -43,10 +43,10 @@ namespace Structures
         public ushort index;
         public ushort rarity;
 
-        public KnightPart(ushort i, ushort r)
+        public KnightPart(ushort index, ushort rarity)
         {
-            this.index = i;
-            this.rarity = r;
+            this.index = index;
+            this.rarity = rarity;
         }
     }
 }
